@@ -14,7 +14,7 @@ namespace InventoryStockCount
 
     public class Material
     {
-        // Materials of a group and department, 0 meaning any; @p2 is the group, @p3 the department.
+        // Materials with their department; Filter keeps those of a group (@p2) and department (@p3), 0 meaning any.
         private const string MaterialFrom = " FROM materials m JOIN materialdept d ON d.MaterialDeptID = m.MaterialDeptID";
         private const string Filter = " (@p2 = 0 OR d.MaterialGroupID = @p2) AND (@p3 = 0 OR m.MaterialDeptID = @p3)";
 
@@ -98,7 +98,7 @@ namespace InventoryStockCount
         {
             return Save(conn, trans =>
             {
-                dbUtil.sqlExecute("DELETE c FROM stockcountconfig c JOIN materials m ON m.MaterialID = c.MaterialID JOIN materialdept d ON d.MaterialDeptID = m.MaterialDeptID"
+                dbUtil.sqlExecute("DELETE c" + MaterialFrom + " JOIN stockcountconfig c ON c.MaterialID = m.MaterialID"
                     + " WHERE c.ProductLevelID = @p0 AND c.StockCountTypeID = @p1 AND" + Filter, conn, trans, inventory, countingType, materialGroupId, materialDeptId);
                 foreach (Material material in materials)
                 {
@@ -110,8 +110,8 @@ namespace InventoryStockCount
         // True when the group's materials are flagged to show their remaining amount at that inventory.
         public bool FindMaterialThatShowOrHideAmount(CDBUtil dbUtil, MySqlConnection conn, int inventoryId, int materialGroupId)
         {
-            DataTable table = dbUtil.List("SELECT COUNT(*) FROM materialshowamount s JOIN materials m ON m.MaterialID = s.MaterialID"
-                + " JOIN materialdept d ON d.MaterialDeptID = m.MaterialDeptID WHERE s.ProductLevelID = @p0 AND d.MaterialGroupID = @p1", conn, inventoryId, materialGroupId);
+            DataTable table = dbUtil.List("SELECT COUNT(*)" + MaterialFrom + " JOIN materialshowamount s ON s.MaterialID = m.MaterialID"
+                + " WHERE s.ProductLevelID = @p0 AND d.MaterialGroupID = @p1", conn, inventoryId, materialGroupId);
             return Convert.ToInt32(table.Rows[0][0]) > 0;
         }
 
