@@ -54,7 +54,7 @@ public class CountStockConfigTests
     [Fact]
     public void LoadMaterialGroupListsAllAndEveryGroup()
     {
-        Assert.Equal("{\"materialGroupList\":[{\"0\":\"-- All --\"},{\"1\":\"Dry goods\"},{\"2\":\"Drinks\"}]}", Get("loadMaterialGroup"));
+        Assert.Equal("{\"materialGroupList\":[{\"0\":\"-- All --\"},{\"1\":\"Dry goods\"},{\"2\":\"Drinks \\\"cold\\\"\"}]}", Get("loadMaterialGroup"));
     }
 
     [Fact]
@@ -96,7 +96,7 @@ public class CountStockConfigTests
     {
         JsonElement root = JsonDocument.Parse(Get("genConfigGrid&inv=2")).RootElement;
         Assert.Equal(6, root.GetProperty("colModel").GetArrayLength());
-        Assert.Equal(new[] { "G01 Dry goods แสดงจำนวนคงเหลือ 1", "G02 Drinks ไม่แสดงจำนวนคงเหลือ 0" }, GridRows("2").EnumerateArray().Select(row =>
+        Assert.Equal(new[] { "G01 Dry goods แสดงจำนวนคงเหลือ 1", "G02 Drinks \"cold\" ไม่แสดงจำนวนคงเหลือ 0" }, GridRows("2").EnumerateArray().Select(row =>
             string.Join(" ", new[] { "materialgroupcode", "materialgroupname", "configtext", "config" }.Select(name => row.GetProperty(name).GetString()))));
     }
 

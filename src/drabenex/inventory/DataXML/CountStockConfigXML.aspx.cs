@@ -284,8 +284,8 @@ public partial class Inventory_DataXML_CountStockConfigXML : System.Web.UI.Page
                     configNumber = 0;
                 }
 
-                data.Append("{\"id\":\"" + (i + 1) + "\", \"materialgroupcode\": \"" + materialGroupList[i].MaterialGroupCode + "\",");
-                data.Append("\"materialgroupname\":\"" + materialGroupList[i].MaterialGroupName + "\",");
+                data.Append("{\"id\":\"" + (i + 1) + "\", \"materialgroupcode\": " + JsonConvert.ToString(materialGroupList[i].MaterialGroupCode) + ",");
+                data.Append("\"materialgroupname\":" + JsonConvert.ToString(materialGroupList[i].MaterialGroupName) + ",");
                 data.Append("\"configtext\":\"" + config + "\",\"materialgroupid\":\"" + materialGroupList[i].MaterialGroupID + "\",");
                 data.Append("\"config\":\"" + configNumber + "\"}");
 
