@@ -44,7 +44,7 @@ public partial class Inventory_DataXML_CountStockConfigXML : System.Web.UI.Page
             try
             {
                 dbShopId = System.Configuration.ConfigurationSettings.AppSettings["DBShopID"];
-                defaultInv = (int)Int32.Parse(dbShopId);
+                defaultInv = Int32.Parse(dbShopId);
             }
             catch (Exception)
             {
@@ -142,8 +142,7 @@ public partial class Inventory_DataXML_CountStockConfigXML : System.Web.UI.Page
     {
 
         string saveParam = Request.Params["saveParam"];
-        var o = JavaScriptConvert.DeserializeObject(saveParam, typeof(MaterialCountData));
-        MaterialCountData data = (MaterialCountData)o;
+        MaterialCountData data = (MaterialCountData)JavaScriptConvert.DeserializeObject(saveParam, typeof(MaterialCountData));
 
         List<Material> materialList = new List<Material>();
         for (int i = 0; i < data.StockCountData.Length; i++)
@@ -173,8 +172,7 @@ public partial class Inventory_DataXML_CountStockConfigXML : System.Web.UI.Page
         StringBuilder responseString = new StringBuilder();
 
         string saveParam = Request.Params["saveParam"];
-        var o = JavaScriptConvert.DeserializeObject(saveParam, typeof(MaterialCountData));
-        MaterialCountData data = (MaterialCountData)o;
+        MaterialCountData data = (MaterialCountData)JavaScriptConvert.DeserializeObject(saveParam, typeof(MaterialCountData));
 
         List<Material> materialGroupList = new List<Material>();
         for (int i = 0; i < data.StockCountData.Length; i++)
