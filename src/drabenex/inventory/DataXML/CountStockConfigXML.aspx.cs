@@ -339,27 +339,27 @@ public partial class Inventory_DataXML_CountStockConfigXML : System.Web.UI.Page
     protected void LoadCountingType()
     {
         Material material = new Material();
-        List<Material> asd = material.ListStockCountMaterialSetting(dbUtil, conn, langId);
-        CultureInfo clutureInfo = new CultureInfo("en-US");
-        Thread.CurrentThread.CurrentCulture = clutureInfo;
-        Thread.CurrentThread.CurrentUICulture = clutureInfo;
+        List<Material> stockCountTypes = material.ListStockCountMaterialSetting(dbUtil, conn, langId);
+        CultureInfo cultureInfo = new CultureInfo("en-US");
+        Thread.CurrentThread.CurrentCulture = cultureInfo;
+        Thread.CurrentThread.CurrentUICulture = cultureInfo;
         Page.DataBind();
 
-        List<CountType> dummy = new List<CountType>();
-        for (int i = 0; i <= asd.Count - 1; i++)
+        List<CountType> countTypeList = new List<CountType>();
+        for (int i = 0; i <= stockCountTypes.Count - 1; i++)
         {
-            CountType dm = new CountType();
-            dm.countTypeId = asd[i].StockCountTypeId;
-            dm.countTypeName = asd[i].StockCountName;
-            dummy.Add(dm);
+            CountType countType = new CountType();
+            countType.countTypeId = stockCountTypes[i].StockCountTypeId;
+            countType.countTypeName = stockCountTypes[i].StockCountName;
+            countTypeList.Add(countType);
         }
 
         JSONArray jArr = new JSONArray();
         jArr.JsonArrName = "countingTypeList";
-        for (int i = 0; i < dummy.Count; i++)
+        for (int i = 0; i < countTypeList.Count; i++)
         {
             Dictionary<string, string> data = new Dictionary<string, string>();
-            data.Add(dummy[i].countTypeId.ToString(), dummy[i].countTypeName);
+            data.Add(countTypeList[i].countTypeId.ToString(), countTypeList[i].countTypeName);
             jArr.DicList.Add(data);
         }
 
